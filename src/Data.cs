@@ -43,14 +43,14 @@ namespace TestReportGenerator
             l2t._description.Add(d);
         }
         //........................................................//
-        public void AddLevel1Id(int id)
+        public void AddLevel1Id(long id)
         {
             Level1Topic l1t = _level1TopicList[(_level1TopicList.Count - 1)];
 
             l1t._id = id;
         }
         //........................................................//
-        public void AddLevel2Id(int id)
+        public void AddLevel2Id(long id)
         {
             Level1Topic l1t = _level1TopicList[(_level1TopicList.Count - 1)];
 
@@ -60,7 +60,7 @@ namespace TestReportGenerator
             l2t._id = id;
         }
         //........................................................//
-        public bool IsDuplicateTopicId(int topicId)
+        public bool IsDuplicateTopicId(long topicId)
         {
             // Scans every stored topic at both levels across all files, so IDs must be unique
             // across the whole report, not just within one file.
@@ -154,7 +154,7 @@ namespace TestReportGenerator
             public string _topic;
             public int _fileLine;
             public string _fileName;
-            public int _id = -1;
+            public long _id = -1;
             public List<string> _description = new List<string>();
             public List<Level2Topic> _level2TopicList = new List<Level2Topic>();
 
@@ -173,7 +173,7 @@ namespace TestReportGenerator
             public string _topic;
             public int _fileLine;
             public string _fileName;
-            public int _id = -1;
+            public long _id = -1;
             public List<string> _description = new List<string>();
 
             public Level2Topic(string topic, int fileLine, string fileName)

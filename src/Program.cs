@@ -76,14 +76,14 @@ namespace TestReportGenerator
         {
             int fileLine = 0;
             int topicLevel = -1;
-            int topicId = -1;
+            long topicId = -1;
 
             Console.WriteLine("Parsing file " + fileName);
 
             string line;
             // Each file is read line by line; fileLine is 1-based so the first line reports as
             // Line 1.
-            System.IO.StreamReader file = new System.IO.StreamReader(fileName);
+            using System.IO.StreamReader file = new System.IO.StreamReader(fileName);
 
             while ((line = file.ReadLine()) != null)
             {
@@ -150,12 +150,12 @@ namespace TestReportGenerator
                                 else
                                 {
                                     // The ID is hex without a prefix: "@@I 1F" trims to "1F" and
-                                    // becomes 31. Text that is not hex, or that does not fit in an
-                                    // int, ends up in the catch below.
+                                    // becomes 31. Text that is not hex, or that does not fit in 32
+                                    // bits, ends up in the catch below.
                                     id = id.Trim();
                                     try
                                     { 
-                                       topicId = Convert.ToInt32(id, 16);
+                                       topicId = Convert.ToUInt32(id, 16);
                                  
                                        // A duplicate is only warned about; the ID is still stored,
                                        // so the report can show the same ID on two topics.

@@ -76,7 +76,7 @@ namespace TestReportGenerator.Tests
             var files = new Dictionary<string, string>
             {
                 ["a.c"] = "@@L2 Orphan\n@@d Early\n@@I 5\n@@L1 Topic A\n@@I 10\n@@I 11\n@@L2 Sub\n@@I zz\n",
-                ["sub/b.c"] = "@@L1 Topic B\n@@I 10\n",
+                ["sub/b.c"] = "@@L1 Topic B\n@@I 10\n@@L2 Wide\n@@I FFFFFFFF\n",
             };
 
             var (output, exitCode, report) = Run(files, "*.c");
@@ -91,6 +91,7 @@ namespace TestReportGenerator.Tests
             Assert.DoesNotContain("Orphan", report);
             Assert.Contains("<small>ID 0x10, Line 4, ./a.c</small>", report);
             Assert.Contains("<small>ID 0x10, Line 1, ./sub/b.c</small>", report);
+            Assert.Contains("<small>ID 0xFFFFFFFF, Line 3, ./sub/b.c</small>", report);
         }
         //........................................................//
         [Fact]
